@@ -1,50 +1,54 @@
-// Stand-in for the dialogue system, which can't be had here: only the members that the game's scripts,
-// the start and the tests call, written from those callers. Its Lua is real: it hands on to MoonSharp.
+// Stand-in for the dialogue system: only the members that are called. Its Lua is MoonSharp's.
 using System;
+using System.IO;
 using System.Linq.Expressions;
 using System.Reflection;
 using MoonSharp.Interpreter;
 
-namespace PixelCrushers.DialogueSystem
+namespace PixelCrushers.DialogueSystem;
+
+public static class Lua
 {
-    /// <summary>The one Lua environment that conversations' scripts run in.</summary>
-    public static class Lua
+    private static readonly Script s_script;
+
+    /// <summary>Silences MoonSharp's note that Unity's script loader is missing.</summary>
+    static Lua()
     {
-        private static readonly Script s_script = new Script();
-
-        /// <summary>Makes that method of that object callable from Lua under that name.</summary>
-        public static void RegisterFunction(string _name, object _target, MethodInfo _method)
-        {
-            s_script.Globals[_name] = CallbackFunction.FromMethodInfo(s_script, _method, _target);
-        }
-
-        public static void UnregisterFunction(string _name)
-        {
-            s_script.Globals.Remove(_name);
-        }
-
-        /// <summary>Runs Lua code as a conversation's script does.</summary>
-        public static void Run(string _code)
-        {
-            s_script.DoString(_code);
-        }
+        TextWriter console = Console.Out;
+        Console.SetOut(TextWriter.Null);
+        s_script = new Script();
+        Console.SetOut(console);
     }
 
-    public static class SymbolExtensions
+    public static void RegisterFunction(string _name, object _target, MethodInfo _method)
     {
-        /// <summary>The method that the lambda calls.</summary>
-        public static MethodInfo GetMethodInfo(Expression<Action> _expression)
-        {
-            return ((MethodCallExpression)_expression.Body).Method;
-        }
+        s_script.Globals[_name] = CallbackFunction.FromMethodInfo(s_script, _method, _target);
     }
 
-    public static class DialogueManager
+    public static void UnregisterFunction(string _name)
     {
-        /// <summary>Shows the alert, here on the console.</summary>
-        public static void ShowAlert(string _message)
-        {
-            Console.WriteLine(_message);
-        }
+        s_script.Globals.Remove(_name);
+    }
+
+    /// <summary>Runs Lua code as a conversation's script does.</summary>
+    public static void Run(string _code)
+    {
+        s_script.DoString(_code);
+    }
+}
+
+public static class SymbolExtensions
+{
+    public static MethodInfo GetMethodInfo(Expression<Action> _expression)
+    {
+        return ((MethodCallExpression)_expression.Body).Method;
+    }
+}
+
+public static class DialogueManager
+{
+    public static void ShowAlert(string _message)
+    {
+        Console.WriteLine(_message);
     }
 }

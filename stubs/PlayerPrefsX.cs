@@ -1,5 +1,4 @@
-// Stand-in for the PlayerPrefsX helper script, which isn't in the repository: the two members that
-// GameManager calls, a bool kept through PlayerPrefs as 1 or 0.
+// Stand-in for the PlayerPrefsX helper script: a bool kept through PlayerPrefs as 1 or 0.
 using UnityEngine;
 
 public static class PlayerPrefsX
