@@ -36,7 +36,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public IEnumerator FadeIn(AudioSource _ac, float _endValue)
     {
-        float _intialVol = _ac.volume;
+        float initialVolume = _ac.volume;
 
 
 
@@ -47,7 +47,7 @@ public class AudioManager : MonoBehaviour
             yield return new WaitForSeconds(0.2f);
         }
 
-        _ac.volume = _intialVol;
+        _ac.volume = initialVolume;
 
     }
 
@@ -66,12 +66,12 @@ public class AudioManager : MonoBehaviour
 
 
 
-    private IEnumerator RemoveSource(AudioSource r)
+    private IEnumerator RemoveSource(AudioSource _source)
     {
         // Waits one clip length at normal speed; the pitch given to PlayOneShot does not shorten
         // or lengthen the wait.
-        yield return new WaitForSeconds(r.clip.length);
-        Destroy(r);
+        yield return new WaitForSeconds(_source.clip.length);
+        Destroy(_source);
     }
 
     /// <summary>
